@@ -24,8 +24,7 @@ namespace WelveTor
             Harmony harmony = new Harmony("WelveTor.MuffinCreativityQualityPatch");
 
             int patchedCount = 0;
-            IEnumerable<MethodInfo> methods = QualityMethods();
-            foreach (MethodInfo method in methods)
+            foreach (MethodInfo method in QualityMethods())
             {
                 harmony.Patch(method, postfix: new HarmonyMethod(typeof(RK_QualityPatch), nameof(QualityCreated)));
                 patchedCount++;
@@ -45,8 +44,7 @@ namespace WelveTor
         /// </summary>
         private static IEnumerable<MethodInfo> QualityMethods()
         {
-            IEnumerable<MethodInfo> methods = AccessTools.GetDeclaredMethods(typeof(QualityUtility));
-            foreach (MethodInfo method in methods)
+            foreach (MethodInfo method in AccessTools.GetDeclaredMethods(typeof(QualityUtility)))
             {
                 if (method.Name != nameof(QualityUtility.GenerateQualityCreatedByPawn))
                     continue;
