@@ -139,10 +139,10 @@ namespace WelveTor
             // Turns the spike count into a stage index. With 0 spikes the index is -1 and no
             // memory is given; 1 spike gives stage 0, 4 spikes give stage 3, and 15 spikes are
             // capped to stage 9.
-            int skullCount = CountSkullspikesNearShubing(map) - 1;
-            if (skullCount > 9)
+            int stage = CountSkullspikesNearShubing(map) - 1;
+            if (stage > 9)
             {
-                skullCount = 9;
+                stage = 9;
             }
 
             List<Pawn> pawns = map.mapPawns.FreeColonistsSpawned;
@@ -158,11 +158,10 @@ namespace WelveTor
                 // count.
                 RK_StatueTools.Forget(pawn, Props.skullThought);
 
-                if (skullCount >= 0)
+                if (stage >= 0)
                 {
-                    // The count is passed as the thought's stage, so it picks one of up to ten
-                    // stages.
-                    pawn.needs.mood.thoughts.memories.TryGainMemory(ThoughtMaker.MakeThought(Props.skullThought, skullCount));
+                    // The index picks one of the thought's up to ten stages.
+                    pawn.needs.mood.thoughts.memories.TryGainMemory(ThoughtMaker.MakeThought(Props.skullThought, stage));
                 }
             }
         }
