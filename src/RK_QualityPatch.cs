@@ -175,12 +175,12 @@ namespace WelveTor
 
         private static void TouchArt(Thing thing, Pawn worker)
         {
-            if (!(thing is ThingWithComps comp))
+            if (!(thing is ThingWithComps thingWithComps))
             {
                 return;
             }
 
-            CompArt art = comp.TryGetComp<CompArt>();
+            CompArt art = thingWithComps.TryGetComp<CompArt>();
             if (art == null || art.Active)
             {
                 return;
